@@ -1,5 +1,4 @@
 using AdvancedInspector;
-using DG.Tweening;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Firebase.Extensions;
 using Firebase.Messaging;
 using UnityEngine;
 using UnityEngine.Events;
@@ -227,9 +226,9 @@ public class CustomPushNotificationOpen : UniversalServerAdverts<PushNotificatio
             m_Banner.sizeDelta = new Vector2(m_BannerImage.width, m_BannerImage.height);
             
             RawImage image = m_Banner.GetComponent<RawImage>();
-            Button button = m_Banner.GetComponent<Button>();
+            UnityEngine.UI.Button button = m_Banner.GetComponent<UnityEngine.UI.Button>();
             // The banner must have a child named "Close" with a Button, or this throws.
-            Button closeButton = m_Banner.transform.Find("Close").GetComponent<Button>();
+            UnityEngine.UI.Button closeButton = m_Banner.transform.Find("Close").GetComponent<UnityEngine.UI.Button>();
             
             RectTransform closeRectTransform = closeButton.GetComponent<RectTransform>();
 

@@ -1,6 +1,5 @@
 using AdvancedInspector;
 using UnityEngine;
-using DG.Tweening;
 
 /// <summary>
 /// Tapping toggles between two positions relative to this object, swapping which collider takes

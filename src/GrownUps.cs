@@ -49,12 +49,12 @@ public class GrownUps : MonoBehaviour
     private Camera m_Camera;
     private RectTransform m_Panel;
     private RectTransform m_SlideContent;
-    private Button m_InstagramButton;
-    private Button m_FaceBookButton;
-    private Button m_BackButton;
-    private Button m_SubscribeButton;
+    private UnityEngine.UI.Button m_InstagramButton;
+    private UnityEngine.UI.Button m_FaceBookButton;
+    private UnityEngine.UI.Button m_BackButton;
+    private UnityEngine.UI.Button m_SubscribeButton;
     private InputField m_MailInput;
-    private Button m_FooterButton;
+    private UnityEngine.UI.Button m_FooterButton;
 
     private GrownUpData m_GrownUpInfo;
 
@@ -70,18 +70,18 @@ public class GrownUps : MonoBehaviour
         m_Panel = transform.Find("UI/Panel").GetComponent<RectTransform>();
         m_SlideContent = m_Panel.Find("Scroll View/SlideContent").GetComponent<RectTransform>();
         m_Title = m_Panel.Find("Title").GetComponent<Text>();
-        m_BackButton = m_Panel.Find("Back").GetComponent<Button>();
+        m_BackButton = m_Panel.Find("Back").GetComponent<UnityEngine.UI.Button>();
         m_TextPart1 = m_SlideContent.Find("Text1").GetComponent<Text>();
         m_TextPart2 = m_SlideContent.Find("Text2").GetComponent<Text>();
         m_HowToPlay1 = m_SlideContent.Find("HowToPlay1/Text").GetComponent<Text>();
         m_HowToPlay2 = m_SlideContent.Find("HowToPlay2/Text").GetComponent<Text>();
         m_HowToPlay3 = m_SlideContent.Find("HowToPlay3/Text").GetComponent<Text>();
         m_HowToPlay4 = m_SlideContent.Find("HowToPlay4/Text").GetComponent<Text>();
-        m_FooterButton = m_SlideContent.Find("Footer/Footer").GetComponent<Button>();
+        m_FooterButton = m_SlideContent.Find("Footer/Footer").GetComponent<UnityEngine.UI.Button>();
         m_Footer = m_SlideContent.Find("Footer/Text").GetComponent<Text>();
         m_Instructions = m_SlideContent.Find("Instructions").GetComponent<Text>();
-        m_InstagramButton = m_SlideContent.Find("Instagram/ButtonInstagram").GetComponent<Button>();
-        m_FaceBookButton = m_SlideContent.Find("Facebook/ButtonFacebook").GetComponent<Button>();
+        m_InstagramButton = m_SlideContent.Find("Instagram/ButtonInstagram").GetComponent<UnityEngine.UI.Button>();
+        m_FaceBookButton = m_SlideContent.Find("Facebook/ButtonFacebook").GetComponent<UnityEngine.UI.Button>();
 
         m_FooterButton.onClick.AddListener(WebsiteOpen);
         m_BackButton.onClick.AddListener(CloseDialog);
@@ -100,7 +100,7 @@ public class GrownUps : MonoBehaviour
     void InitMail()
     {
         m_MailInput = m_SlideContent.Find("Subscribe/InputSubscribe").GetComponent<InputField>();
-        m_SubscribeButton = m_SlideContent.Find("Subscribe/ButtonSubscribe").GetComponent<Button>();
+        m_SubscribeButton = m_SlideContent.Find("Subscribe/ButtonSubscribe").GetComponent<UnityEngine.UI.Button>();
         m_SubscribeButton.onClick.AddListener(Subscribe);
     }
 
@@ -110,7 +110,7 @@ public class GrownUps : MonoBehaviour
 
         // Each call adds another listener; CloseDialog re-adds it when the slide-out finishes, so
         // repeated open/close cycles stack listeners on the same button.
-        m_Button.GetComponent<Button>().onClick.AddListener(() => 
+        m_Button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => 
             {
                 // The dialog opens only after the child lock reports access granted, not on the
                 // tap itself.

@@ -43,7 +43,7 @@ public class Heli : MonoBehaviour {
 	        wing.Rotate(0, 0, 1400*Time.deltaTime);
 	    }
 	    if (droping) {
-	        transform.position += new Vector3(0, DropSpeed * Time.deltaTime, 0);
+	        transform.position -= new Vector3(0, DropSpeed * Time.deltaTime, 0);
 	        // Ends once it falls below the destination's height, then resets rotor and sound.
 	        if (drg.destinationPoint.y > transform.position.y) {
 	            engineAudio.Stop();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Firebase.Extensions;
 using UnityEngine;
 using UnityEngine.Events;
 

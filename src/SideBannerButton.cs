@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class SideBannerButton : MonoBehaviour
+public class SideBannerButton : MonoBehaviour, IClickable
 {
     public SideBanner m_Banner;
     public GameObject m_SignReference;
@@ -16,6 +16,21 @@ public class SideBannerButton : MonoBehaviour
             CreateButtons();
             this.enabled = false;
         }
+    }
+
+    public void Press(TouchInfo ti)
+    {
+    }
+
+    // A tap on the signs stops the house camera (HideBanners turns it back on) and shows the banners.
+    public void Release(TouchInfo ti)
+    {
+        Moving.instance.m_CameraEnable = false;
+        m_Banner.ShowBanners();
+    }
+
+    public void ReleaseOutside(TouchInfo ti)
+    {
     }
 
     private void CreateButtons()

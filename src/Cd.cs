@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Cd : MonoBehaviour
+{
+    public AudioClip melody;        //! what the CD player plays for this disc
+}

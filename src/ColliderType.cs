@@ -1,0 +1,12 @@
+public enum ColliderType
+{
+    Undefined,
+    Holder,
+    SittingPlace,
+    CharactersTable,
+    Car,
+    Glass,
+    Water,
+    Bed,
+    TriggerArea
+}

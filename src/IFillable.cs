@@ -1,0 +1,5 @@
+//! something that holds fluid
+public interface IFillable
+{
+    void FillObject(IFillable source);   //! takes fluid from source
+}

@@ -1,0 +1,5 @@
+public enum ItemTag
+{
+    rotateVerticalOnPickup,
+    rotateCCForSpill
+}

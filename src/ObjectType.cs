@@ -1,0 +1,7 @@
+using UnityEngine;
+
+//! what a collider is for drops
+public class ObjectType : MonoBehaviour
+{
+    public ColliderType type;
+}

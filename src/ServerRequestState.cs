@@ -1,0 +1,6 @@
+public enum ServerRequestState
+{
+    Initial,
+    Completed,
+    Error
+}
