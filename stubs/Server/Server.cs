@@ -66,12 +66,8 @@ public static class Server
                         headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
                     }
                 }
-                if (headers.TryGetValue("Expect", out string expect) && expect.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
-                {
-                    byte[] cont = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
-                    stream.Write(cont, 0, cont.Length);
-                }
-                byte[] body = ReadBody(stream, headers);
+                byte[] body = new byte[headers.TryGetValue("Content-Length", out string length) ? int.Parse(length, CultureInfo.InvariantCulture) : 0];
+                stream.ReadExactly(body, 0, body.Length);
                 int status = Answer(stream, method, target, headers, body, out string url);
                 Console.WriteLine(method + " " + url + " -> " + status);
             }
@@ -228,40 +224,6 @@ public static class Server
         stream.Write(body, 0, body.Length);
         stream.Flush();
         return status;
-    }
-
-    static byte[] ReadBody(Stream stream, Dictionary<string, string> headers)
-    {
-        if (headers.TryGetValue("Transfer-Encoding", out string encoding) && encoding.ToLowerInvariant().Contains("chunked"))
-        {
-            var body = new MemoryStream();
-            while (true)
-            {
-                string size = ReadLine(stream) ?? throw new IOException("chunk size missing");
-                int length = int.Parse(size.Split(';')[0].Trim(), NumberStyles.HexNumber);
-                if (length == 0)
-                {
-                    while (!string.IsNullOrEmpty(ReadLine(stream)))
-                    {
-                    }
-                    return body.ToArray();
-                }
-                body.Write(ReadExactly(stream, length));
-                ReadLine(stream);
-            }
-        }
-        if (headers.TryGetValue("Content-Length", out string contentLength))
-        {
-            return ReadExactly(stream, int.Parse(contentLength, CultureInfo.InvariantCulture));
-        }
-        return new byte[0];
-    }
-
-    static byte[] ReadExactly(Stream stream, int length)
-    {
-        byte[] data = new byte[length];
-        stream.ReadExactly(data, 0, length);
-        return data;
     }
 
     // Reads one line ending in LF (CR dropped) byte by byte; null at end of stream.
