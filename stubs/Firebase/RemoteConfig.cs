@@ -1,5 +1,6 @@
 // Replacement of Firebase Remote Config: keeps the defaults and reads the values "the service"
-// holds from the JSON object in the file named by FIREBASE_REMOTE_CONFIG. Own code.
+// holds from the JSON object in the file named by FIREBASE_REMOTE_CONFIG. As on a device, the
+// activated values are kept (in the data folder) and stay active in later runs. Own code.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -71,18 +72,25 @@ namespace Firebase.RemoteConfig
             }
             active = fetched;
             fetched = null;
+            File.WriteAllText(Stored, Newtonsoft.Json.JsonConvert.SerializeObject(active));
             return true;
         }
 
         public static ConfigValue GetValue(string key)
         {
             string value;
+            if (active == null && File.Exists(Stored))
+            {
+                active = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Stored));
+            }
             if ((active == null || !active.TryGetValue(key, out value)) && !defaults.TryGetValue(key, out value))
             {
                 value = "";
             }
             return new ConfigValue(value);
         }
+
+        static string Stored => Path.Combine(UnityEngine.Application.persistentDataPath, "FirebaseRemoteConfig.json");
 
         // For the host and tests: forget defaults, fetched and active values.
         public static void Reset()
