@@ -136,6 +136,9 @@ public static class Scene
 
     static void BuildObjects()
     {
+        // First in the script execution order: its Start sets the remote config defaults that
+        // other scripts read in theirs (LocalizedTextReplaceNumber).
+        new GameObject("RemoteConfig").AddComponent<InitRemoteConfig>();
         GameObject root = new GameObject("Root");
         GameObject mainCamera = Obj("Main Camera", root.transform, 8.5f, -20.4f, -10);
         mainCamera.tag = "MainCamera";
@@ -179,7 +182,6 @@ public static class Scene
         GameObject reporter = new GameObject("Reporter");
         reporter.AddComponent<Reporter>();
         reporter.AddComponent<ReporterGUI>();
-        new GameObject("RemoteConfig").AddComponent<InitRemoteConfig>();
     }
 
     static void BuildElevator(Transform house)
