@@ -87,13 +87,13 @@ public class CoffeMashine : MonoBehaviour
 
 	[Inspect]
 	public void StartStop() {
-	    if (started) {
+	    if (!started) {
     		// Snaps without tweening, using the state before the toggle.
     		waterflow.transform.position = transform.position+ endpos;
     		waterflow.transform.localScale = new Vector3(1, endScale, 1);
     	}
     	else {
-    		waterflow.transform.position = transform.position + defpos;
+    		waterflow.transform.position = defpos;
     		waterflow.transform.localScale = new Vector3(1, defScale, 1);
     	}
     	started = !started;

@@ -663,6 +663,8 @@ public class Moving : MonoBehaviour
                             // floor 2.
                             currentFloor = Mathf.RoundToInt(3 - currentFloorY / step);
                             elevator.chageFloor(currentFloor);
+                            downButton.SetActive(currentFloor > 0);
+                            upButton.SetActive(currentFloor < 3);
                         }
                     }
                     else if (alignToFloor)

@@ -194,7 +194,7 @@ public static class Scene
     static void BuildHud(Transform hud)
     {
         HudButton("up_button", hud, 1007.5f, 1.2f);
-        HudButton("down_button", hud, 1007.5f, -1.2f).isActive = false;
+        HudButton("down_button", hud, 1007.5f, -1.2f).SetActive(false);
         HudButton("Record", hud, 992.5f, -3.8f).gameObject.AddComponent<Playcecorded>();
         HudButton("PlayButton", hud, 995, -3.8f);
     }
