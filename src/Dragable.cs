@@ -424,7 +424,9 @@ public class Dragable : MonoBehaviour
                     Moving.PlaySound(pickupSound, 1f);
                 }
 
-                break;
+                // The drop point is looked for at once, so a release without a move drops the item
+                // below where it is held.
+                goto case TouchPhase.Moved;
             case TouchPhase.Moved:
             case TouchPhase.Stationary:
                 // Edge scrolling starts within sideSize pixels of either screen edge. The speed
