@@ -46,7 +46,13 @@ public static class Scene
 
     static AudioClip Clip(string name) => new AudioClip { name = name };
     static AudioSource Audio(GameObject g) => g.AddComponent<AudioSource>();
-    static ParticleSystem Particles(Transform parent, float x, float y) => Obj("Particles", parent, x, y, -0.5f).AddComponent<ParticleSystem>();
+    static ParticleSystem Particles(Transform parent, float x, float y, bool emitting = true)
+    {
+        var p = Obj("Particles", parent, x, y, -0.5f).AddComponent<ParticleSystem>();
+        var emission = p.emission;
+        emission.enabled = emitting;
+        return p;
+    }
 
     static void Set(object target, string field, object value) =>
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
@@ -155,7 +161,8 @@ public static class Scene
         for (int f = 0; f < 4; f++)
         {
             floors[f] = Obj("Floor" + f, moving.transform, 0, -(3 - f) * Step).transform;
-            moving.floorDimensions[f] = new Rect(-8.5f, -(3 - f) * Step - Step / 2, 34, Step);
+            // Items are carried at most 4.9 above the ground, within reach of the drop's ray (5).
+            moving.floorDimensions[f] = new Rect(-8.5f, -(3 - f) * Step - Step / 2, 34, Step - 1);
             Surface("Ground", floors[f], 8.5f, Ground(f), 34);
         }
 
@@ -266,7 +273,7 @@ public static class Scene
         Fruit("Orange", floor, top, 0.4f, new Color(1, 0.6f, 0));
         Fruit("Lemon", floor, bottom, 0, new Color(1, 0.92f, 0.016f));
         var fridge = fridgeObject.AddComponent<Fridge>();
-        fridge.particles = Particles(fridgeObject.transform, 0.5f, g + 4);
+        fridge.particles = Particles(fridgeObject.transform, 0.5f, g + 4, false);
         fridge.startClip = Clip("fridge");
 
         GameObject juicer = Pic("JuiceMachine", floor, 4, g + 2.2f, 0.5f);
@@ -316,18 +323,25 @@ public static class Scene
         Audio(stove);
         Kaitlente kaitlente = stove.AddComponent<Kaitlente>();
         kaitlente.fire = Pic("Flame", stove.transform, 11, g + 0.8f, 0.45f).GetComponent<SpriteRenderer>();
-        Particles(stove.transform, 11, g + 1.8f);
+        Particles(stove.transform, 11, g + 1.8f, false);
+        // The pot is a box (the stove listens to it); its Holder collider, the inside, lies behind it.
         Dragable pot = Item("Pot", floor, 12.6f, g, 1, 0.6f, "pot");
-        Holder(Obj("Inside", pot.transform, 12.6f, g + 0.2f, -1.05f), 0.8f, 0.1f, "fruit", "sausage");
+        GameObject inside = Obj("Inside", pot.transform, 12.6f, g + 0.2f, -0.95f);
+        Collider(inside, 0.8f, 0.1f, 0, -0.05f);
+        inside.AddComponent<ObjectType>().type = ColliderType.Holder;
+        Box potBox = pot.gameObject.AddComponent<Box>();
+        potBox.width = 0.64f;
+        potBox.ids = new[] { "fruit", "sausage" };
         Dragable teapot = Item("TeaPot", floor, 13.8f, g, 0.8f, 0.7f, "teapot");
         TeaPot tp = teapot.gameObject.AddComponent<TeaPot>();
-        tp.particles = Particles(teapot.transform, 13.8f, g + 0.9f);
+        tp.particles = Particles(teapot.transform, 13.8f, g + 0.9f, false);
         tp.audioS = Audio(teapot.gameObject);
 
-        GameObject grill = Pic("Grilis", floor, 15.5f, g + 1, 0.5f);
+        // Left of the HUD's down button, which would cover what lies on it.
+        GameObject grill = Pic("Grilis", floor, 15, g + 1, 0.5f);
         Holder(grill, 1.4f, 0.3f);
         Audio(grill);
-        Particles(grill.transform, 15.5f, g + 1.6f);
+        Particles(grill.transform, 15, g + 1.6f, false);
         grill.AddComponent<Grilis>();
         Item("Sausage", floor, 17, g, 0.6f, 0.2f, "sausage");
 
@@ -383,7 +397,11 @@ public static class Scene
         Surface("HandRight", musician.transform, 9.5f, g + 1.2f, 0.5f);
         Dragable guitar = Item("Guitar", floor, 11, g, 0.5f, 1.2f, "guitar");
         Guitar guitarScript = guitar.gameObject.AddComponent<Guitar>();
+        // Its tune loops from the start, silent until the guitar is in a hand.
         guitarScript.sourse = Audio(guitar.gameObject);
+        guitarScript.sourse.loop = true;
+        guitarScript.sourse.volume = 0;
+        guitarScript.sourse.Play();
         guitarScript.particles = Particles(guitar.transform, 11, g + 1);
 
         Dragable clock = Item("Clock", floor, 13, g, 0.6f, 0.8f, "clock");
