@@ -145,6 +145,7 @@ public static class Program
         if (v is string s) return "\"" + (s.Length > 60 ? s.Substring(0, 60) + "..." : s) + "\"";
         if (v is IEnumerable e) return "[" + string.Join(", ", e.Cast<object>().Take(10).Select(Format)) + "]";
         if (v is float f) return f.ToString("0.###", CultureInfo.InvariantCulture);
+        if (v is ParticleSystem.MinMaxCurve curve) return Format(curve.constant);
         return Convert.ToString(v, CultureInfo.InvariantCulture);
     }
 }
