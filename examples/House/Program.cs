@@ -65,7 +65,7 @@ public static class Program
                 break;
             case "type":
                 int words = Enumerable.Range(2, a.Length - 2).Reverse().First(n => Exists(Rest(a, 1, n)));
-                Find(Rest(a, 1, words)).GetComponent<UnityEngine.UI.InputField>().text = Rest(a, words + 1);
+                Find(Rest(a, 1, words)).GetComponent<UnityEngine.UI.InputField>().text = Rest(a, words);
                 break;
             case "key":
                 Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), a[1]));
