@@ -136,6 +136,9 @@ public static class Scene
 
     static void BuildObjects()
     {
+        // First, as the game's remote config is set up before the house's scripts read its values
+        // in their Start (LocalizedTextReplaceNumber).
+        new GameObject("RemoteConfig").AddComponent<InitRemoteConfig>();
         GameObject root = new GameObject("Root");
         GameObject mainCamera = Obj("Main Camera", root.transform, 8.5f, -20.4f, -10);
         mainCamera.tag = "MainCamera";
@@ -179,7 +182,6 @@ public static class Scene
         GameObject reporter = new GameObject("Reporter");
         reporter.AddComponent<Reporter>();
         reporter.AddComponent<ReporterGUI>();
-        new GameObject("RemoteConfig").AddComponent<InitRemoteConfig>();
     }
 
     static void BuildElevator(Transform house)
