@@ -14,13 +14,6 @@ public class RemoteContentTests
     static int Count(string text) => Regex.Matches(Play.Output, Regex.Escape(text)).Count;
     static bool Saved(string file) => File.Exists(Path.Combine(Play.DataPath, file));
 
-    static void AnswerGate()
-    {
-        var gate = Play.Get<KidLock2>("GateCanvas/KidLock2");
-        string question = Play.Get<Text>("GateCanvas/KidLock2/Panel/QuestionText").text;
-        foreach (char digit in gate.m_Answers[Array.IndexOf(gate.m_Questions, question)]) Play.Click("GateCanvas/KidLock2/Panel/" + digit);
-    }
-
     [Fact]
     public void RemoteConfigReachesEverySubscriberOnceOnTheMainThreadElseDefaults()
     {
@@ -86,7 +79,7 @@ public class RemoteContentTests
 
         Play.Click("SideBanner/Layout/BannerTemplate(Clone)/Outline/Button");
         Assert.DoesNotContain("OpenURL", Play.Output);
-        AnswerGate();
+        TheGate.Answer();
         Assert.Contains("Analytics event OpenSideBanner AppName=Farm", Play.Output);
         Assert.Contains("OpenURL: https://store.example/farm", Play.Output);
 
