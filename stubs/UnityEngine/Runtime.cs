@@ -271,19 +271,19 @@ namespace UnityEngine
             }
         }
 
+        // Checked as the pass reaches each one, so a script switched off earlier in it is skipped.
         static IEnumerable<MonoBehaviour> Live() => objects.ToList().SelectMany(g => g.components.OfType<MonoBehaviour>().ToList())
             .Where(b => b && b.awoken && b.isActiveAndEnabled);
 
         static void Each(string message)
         {
-            foreach (MonoBehaviour b in Live()) if (b.startDone && b.isActiveAndEnabled) Send(b, message);
+            foreach (MonoBehaviour b in Live().Where(b => b.startDone)) Send(b, message);
         }
 
         static void RunStarts()
         {
             foreach (MonoBehaviour b in Live().Where(b => !b.startDone))
             {
-                if (b.startDone || !b.isActiveAndEnabled) continue;
                 b.startDone = true;
                 if (Send(b, "Start") is IEnumerator routine) b.StartCoroutine(routine);
             }
