@@ -141,7 +141,7 @@ public class MoreAppsIcon : UniversalServerAdverts<MoreAppsInfo>
     {
         Firebase.Analytics.FirebaseAnalytics.LogEvent("MoreApps_OpenStore");
 
-        m_MoreAppsWindow.OpenStore();
+        m_MoreAppsWindow.OpenStore(m_MoreAppsInfo);
     }
 
     private void SetupIcon(Texture2D icon)

@@ -519,7 +519,8 @@ public static class Scene
     static void BuildPromotion(Transform hud, Transform musicRoom)
     {
         var app = new AppInfo { AppName = "House", OS = "Android" };
-        GameObject bannerObject = UI("SideBanner", null, 0, 0, 1600, 800);
+        // Below the screen until the sign's tap slides it up into view, while the top bar slides up out of it.
+        GameObject bannerObject = UI("SideBanner", null, 0, -1080, 1600, 800);
         SideBanner banner = bannerObject.AddComponent<SideBanner>();
         banner.m_Info = app;
         UI("Layout", bannerObject.transform).AddComponent<GridLayoutGroup>();
@@ -533,7 +534,9 @@ public static class Scene
         banner.m_BannerReference = template;
         UIButton("Close", bannerObject.transform, banner.HideBanners, 760, 360);
         GameObject topBar = UI("TopBar", UI("HudUI", null, 0, 0, 1920, 1080).transform, 0, 480, 1920, 120);
-        bannerObject.AddComponent<SlideUIElements>().m_Elements = new[] { (RectTransform)topBar.transform };
+        SlideUIElements slide = bannerObject.AddComponent<SlideUIElements>();
+        slide.m_Elements = new[] { (RectTransform)topBar.transform, (RectTransform)bannerObject.transform };
+        slide.m_Offset = new Vector2(0, 1080);
 
         GameObject sign = Obj("SideBannerButton", musicRoom, 19.5f, 1.5f, 0.5f);
         Collider(sign, 1.5f, 0.8f).enabled = false;
@@ -551,8 +554,22 @@ public static class Scene
         moreApps.m_DataUrl = "https://promo-backend.example/MoreAppsIcon";
         moreApps.m_Info = app;
         moreApps.m_Sprite = icon.GetComponent<SpriteRenderer>();
-        moreApps.m_MoreAppsWindow = UI("MoreAppsWindow", null, 0, 0, 1920, 1080).AddComponent<MoreAppsIOS>();
-        moreApps.m_MoreAppsWindow.gameObject.SetActive(false);
+        // The window's canvas is drawn by the HUD camera, which also takes the touches of its entry's buttons.
+        GameObject window = UI("MoreAppsWindow", hud, 0, 0, 1920, 1080);
+        MoreAppsIOS store = moreApps.m_MoreAppsWindow = window.AddComponent<MoreAppsIOS>();
+        store.m_FeaturedText = Label("Featured", window.transform, "", 460);
+        store.m_Sprite = UI("MainBannerImage", window.transform, 0, 200, 1200, 400).AddComponent<Image>();
+        GameObject entry = UI("MainBanner", window.transform, 0, -120, 1200, 160);
+        store.m_MainBanner = entry.AddComponent<MoreAppsButton>();
+        store.m_MainBanner.m_AppName = Label("AppName", entry.transform, "", 40);
+        store.m_MainBanner.m_Description = Label("Description", entry.transform, "", -20);
+        store.m_MainBanner.m_Icon = UI("Icon", entry.transform, -520, 0, 120, 120).AddComponent<Image>();
+        store.m_MainBanner.m_Open = HudButton("Open", entry.transform, 1002, -2);
+        store.m_MainBanner.m_WatchVideo = HudButton("WatchVideo", entry.transform, 998, -2);
+        store.m_BannerTemplate = UIButton("BannerTemplate", UI("Apps", window.transform, 0, -380, 1800, 240).transform).gameObject;
+        store.m_BannerTemplate.SetActive(false);
+        UIButton("Close", window.transform, () => window.SetActive(false), 900, 480);
+        window.SetActive(false);
 
         GameObject push = new GameObject("PushNotification");
         CustomPushNotificationOpen pushScript = push.AddComponent<CustomPushNotificationOpen>();

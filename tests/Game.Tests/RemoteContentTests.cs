@@ -67,9 +67,13 @@ public class RemoteContentTests
         Assert.Equal(8, signs.Find("Sign(Clone)/Icon").GetComponent<SpriteRenderer>().sprite.texture.width);
         Assert.Equal("Town", signs.GetChild(3).Find("AppName").GetComponent<TextMesh>().text);
 
+        // The panel lies below the screen (its height 800) but while the banners show.
+        Func<bool> shown = () => Play.Get<RectTransform>("SideBanner").anchoredPosition.y > -940;
+        Assert.False(shown());
         Play.Tap("SideBannerButton");
         Host.Run(1);
         Assert.False(Moving.instance.m_CameraEnable);
+        Assert.True(shown());
         Transform farm = Play.Find("SideBanner/Layout").transform.GetChild(0);
         Assert.True(farm.gameObject.activeInHierarchy);
         Func<int, float> x = i => farm.Find("Mask").GetChild(i).GetComponent<RectTransform>().anchoredPosition.x;
@@ -86,6 +90,10 @@ public class RemoteContentTests
         Play.Click("SideBanner/Close");
         Host.Run(1);
         Assert.True(Moving.instance.m_CameraEnable);
+        Assert.False(shown());
+        Play.Tap("SideBannerButton");
+        Host.Run(1);
+        Assert.True(shown());
 
         // The same version again: the cached list and images, nothing asked of the (now empty) server.
         Play.Start(floor: 3, keepData: true, before: serve);
@@ -102,7 +110,12 @@ public class RemoteContentTests
         Play.Start(before: () =>
         {
             serve();
-            Play.Put(Promo + "MoreAppsIcon", "{\"IconBinary\":\"" + Convert.ToBase64String(Play.Png(12, 10)) + "\"}");
+            Play.Put(Promo + "MoreAppsIcon", "{\"IconBinary\":\"" + Convert.ToBase64String(Play.Png(12, 10)) + "\",\"MainBannerAppName\":\"Town\",\"MainBannerImageUrl\":\"" + Promo + "main.png\"," +
+                "\"MainBannerClickUrl\":\"https://store.example/town\",\"AppList\":[{\"AppName\":\"Farm\",\"ImageUrl\":\"" + Promo + "farm.png\",\"ClickUrl\":\"https://store.example/farm\"}," +
+                "{\"AppName\":\"Zoo\",\"ImageUrl\":\"" + Promo + "zoo.png\",\"ClickUrl\":\"https://store.example/zoo\"}]}");
+            Play.Put(Promo + "main.png", Play.Png(40, 20));
+            Play.Put(Promo + "farm.png", Play.Png(30, 20));
+            Play.Put(Promo + "zoo.png", Play.Png(31, 20));
         });
         SpriteRenderer icon = Play.Get<SpriteRenderer>("MoreAppsIcon");
         Assert.True(Host.RunUntil(() => icon.sprite.texture.width == 12, 5));
@@ -111,6 +124,15 @@ public class RemoteContentTests
         Play.Find("MoreAppsIcon").SendMessage("OpenStore");
         Assert.Contains("Analytics event MoreApps_OpenStore", Play.Output);
         Assert.True(Play.Find("MoreAppsWindow").activeSelf);
+        Func<string, Sprite> image = path => Play.Get<Image>("MoreAppsWindow/" + path).sprite;
+        Assert.True(Host.RunUntil(() => Play.Get<MoreAppsIOS>("MoreAppsWindow").m_Components.m_Banners.Count == 2, 5));
+        Assert.Equal((40, 30, 31), (image("MainBannerImage").texture.width, image("Apps/Farm").texture.width, image("Apps/Zoo").texture.width));
+        Assert.Equal("Town", Play.Get<Text>("MainBanner/AppName").text);
+        Play.Click("MoreAppsWindow/Apps/Farm");
+        Play.Tap("MainBanner/Open");
+        Assert.Contains("OpenURL: https://store.example/farm\nOpenURL: https://store.example/town", Play.Output);
+        Play.Click("MoreAppsWindow/Close");
+        Assert.False(Play.Find("MoreAppsWindow").activeSelf);
 
         Play.Start(keepData: true, before: serve);
         Assert.Equal(12, Play.Get<SpriteRenderer>("MoreAppsIcon").sprite.texture.width);
