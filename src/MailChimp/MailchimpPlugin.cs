@@ -7,8 +7,9 @@ using UnityEngine;
 namespace MailChimp
 {
     /// <summary>
-    /// Subscribes addresses to a MailChimp list through its API (3.0). Addresses being sent are
-    /// kept in PlayerPrefs ("MailChimpInfo") until their request ends.
+    /// Subscribes addresses to a MailChimp list through its API (3.0). Addresses are kept in
+    /// PlayerPrefs ("MailChimpInfo") until their request succeeds; a failed one stays with Sending
+    /// false and every kept address is sent again when the plugin starts.
     /// </summary>
     public class MailchimpPlugin : UniversalServerNegotiator
     {
@@ -19,6 +20,14 @@ namespace MailChimp
         private const string m_PrefsKey = "MailChimpInfo";
 
         private Dictionary<ServerRequest, Action<bool>> m_Callbacks = new Dictionary<ServerRequest, Action<bool>>();
+
+        private void Start()
+        {
+            foreach (MailChimpInfoEntity entity in LoadInfo().Emails)
+            {
+                AddEmail(entity.Email, null);
+            }
+        }
 
         public bool IsEmail(string email)
         {
@@ -61,11 +70,15 @@ namespace MailChimp
             string email = ((ChimpMailRequest)request).GetMail();
             MailChimpInfo info = LoadInfo();
             info.Emails.RemoveAll(x => x.Email == email);
+            if (error)
+            {
+                info.Emails.Add(new MailChimpInfoEntity { Email = email, Sending = false });
+            }
             SaveInfo(info);
 
             Action<bool> callback = m_Callbacks[request];
             m_Callbacks.Remove(request);
-            callback(error);
+            callback?.Invoke(error);
         }
 
         private MailChimpInfo LoadInfo()

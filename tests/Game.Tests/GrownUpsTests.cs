@@ -93,16 +93,22 @@ public class GrownUpsTests
     }
 
     [Fact]
-    public void NewsletterIsDoneWhenTheServerStaysUnreachable()
+    public void NewsletterIsDoneWhenTheServerStaysUnreachableAndSentAgainAtTheNextStart()
     {
         Play.Start();
         Open();
-        Send("a@b.example");
+        string address = Guid.NewGuid().ToString("N") + "@b.example";
+        Send(address);
         Host.Run(14);
         Assert.True(Shown(SubscribeState.Sending));
         Assert.True(Host.RunUntil(() => Shown(SubscribeState.Done), 5));
         Assert.DoesNotContain("GrownUps_Subscribe", Play.Output);
         Play.Click(Panel + "/Back");
         Assert.Contains("GrownUps_Open Instagram=False Facebook=False Subscribe=True", Play.Output);
+        Assert.Equal("{\"Emails\":[{\"Email\":\"" + address + "\",\"Sending\":false}]}", PlayerPrefs.GetString("MailChimpInfo"));
+
+        Play.Start(keepData: true, before: () => Play.Serve());
+        Assert.True(Host.RunUntil(() => PlayerPrefs.GetString("MailChimpInfo") == "{\"Emails\":[]}", 5));
+        Assert.Contains("POST http://us1.api.mailchimp.com/3.0/lists/house-news/members -> 200", Play.Output);
     }
 }
