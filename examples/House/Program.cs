@@ -64,7 +64,7 @@ public static class Program
                 Host.Frame();
                 break;
             case "type":
-                int words = Enumerable.Range(2, a.Length - 2).Reverse().First(n => Exists(Rest(a, 1, n)));
+                int words = Enumerable.Range(2, a.Length - 1).Reverse().First(n => Exists(Rest(a, 1, n)));
                 Find(Rest(a, 1, words)).GetComponent<UnityEngine.UI.InputField>().text = Rest(a, words);
                 break;
             case "key":

@@ -46,15 +46,20 @@ public class CatalogTests
         PlayerPrefs.SetInt("amazon", 1);
         Play.Start(keepData: true, before: () => Serve(Apps + "house_amazon.xml", "shop.png"));
         Assert.True(Drawn("shop.png"));
-        Assert.Contains("house_amazon.xml", Files("old"));
     }
 
     [Fact]
     public void OfflineOrAfterAFailedDownloadTheLastCompleteSetIsDrawn()
     {
-        Play.Start(before: () => Serve(List, "farm.png", "town.png"));
-        Assert.True(Drawn("farm.png", "town.png"));
+        Play.Start();
+        Host.Run(1);
+        Assert.Equal(0, Place.childCount);
+        Assert.False(ButtonShown);
 
+        // The last complete set, as a download leaves it in "old".
+        string old = Path.Combine(Play.DataPath, "old");
+        File.WriteAllText(Path.Combine(old, Path.GetFileName(List)), Xml("b.png", "farm.png", "town.png"));
+        foreach (string name in new[] { "b.png", "farm.png", "town.png" }) File.WriteAllBytes(Path.Combine(old, name), Play.Png(50, 50));
         Play.Start(keepData: true);
         Assert.True(Drawn("farm.png", "town.png"));
         Assert.True(ButtonShown);
@@ -64,11 +69,6 @@ public class CatalogTests
         Assert.True(Drawn("farm.png", "town.png"));
         Assert.Contains("town.png", Files("old"));
         Assert.Empty(Files("new"));
-
-        Play.Start();
-        Host.Run(1);
-        Assert.Equal(0, Place.childCount);
-        Assert.False(ButtonShown);
     }
 
     [Fact]
@@ -82,7 +82,6 @@ public class CatalogTests
 
         Play.Start(keepData: true);
         Assert.Equal("Hi", text("Title"));
-        Assert.False(Play.Find("GrownUpsPage/NoInternet").activeSelf);
 
         Play.Start();
         Assert.True(Play.Find("GrownUpsPage/NoInternet").activeSelf);

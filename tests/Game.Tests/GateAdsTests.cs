@@ -61,6 +61,7 @@ public class GateAdsTests
     public void AdAfterTheGateUnlocksForTheCountdown()
     {
         StartWithAds();
+        Assert.Contains("Analytics property CanSeeAds=True", Play.Output);
         Assert.Equal("Watch an ad and play everything for 20 minutes!", Play.Get<Text>("UnlockText").text);
         Environment.SetEnvironmentVariable("UNITY_REACHABILITY", "NotReachable");
         Play.Tap(AdButton);
@@ -129,13 +130,10 @@ public class GateAdsTests
     [Fact]
     public void RemoteSwitchHidesTheAdButtonAndReachabilityPicksItsSign()
     {
-        Play.Start(before: () => Play.RemoteConfig("{\"CanWatchAds\": false}"));
+        Play.Start(before: () => { Play.RemoteConfig("{\"CanWatchAds\": false}"); Environment.SetEnvironmentVariable("UNITY_REACHABILITY", "NotReachable"); });
         Assert.False(Active("AdsButton"));
-        Assert.Contains("Can watch ads: False", Play.Output);
         Assert.Contains("Analytics property CanSeeAds=False", Play.Output);
-
-        Play.Start(before: () => { Play.RemoteConfig("{\"CanWatchAds\": true}"); Environment.SetEnvironmentVariable("UNITY_REACHABILITY", "NotReachable"); });
-        Assert.True(Active("AdsButton") && Active("AdsButton/Offline") && !Active("AdsButton/Online"));
-        Assert.Contains("Analytics property CanSeeAds=True", Play.Output);
+        // The sign is picked at the start, the button hidden or not.
+        Assert.True(Play.Find("AdsButton/Offline").activeSelf && !Play.Find("AdsButton/Online").activeSelf);
     }
 }

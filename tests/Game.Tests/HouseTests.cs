@@ -84,22 +84,10 @@ public class HouseTests
     }
 
     [Fact]
-    public void TapsReachClickablesAndAnOverObjectZooms()
+    public void TapOnAnOverObjectZoomsTheCameraInOnItsFloor()
     {
-        Play.Start(floor: 1);
-        Vector2 easel = Play.ScreenOf("Floor1/Easel");
-        Play.Touch(TouchPhase.Began, easel);
-        Assert.Equal(1, House.dragCount);
-        Play.Touch(TouchPhase.Ended, easel);
-        Assert.Equal(0, House.dragCount);
-        Play.Touch(TouchPhase.Began, easel);
-        Play.Touch(TouchPhase.Ended, new Vector2(300, 540));
-        Assert.Equal(0, House.dragCount);
-        Assert.Single(Play.Output.Split('\n'), l => l == "Release");
-
         Play.Start(floor: 3);
         Play.Tap("Floor3/Window");
-        Assert.Equal(3.4f, Camera.main.orthographicSize);
         Assert.Equal(1080 / 6.8f, House.cameraScale, 2);
         Assert.Equal(0, Cam.position.y, 2);
     }

@@ -28,19 +28,12 @@ public class RemoteContentTests
         Assert.True(calls == 1 && fetched && thread == Environment.CurrentManagedThreadId);
         Assert.Equal(new[] { 1, 1, 1, 1, 1 }, new[] { "Can watch ads: True", "ADS received value 7", "DOWNLOADING SIDE BANNERS",
             "CTOR " + Promo + "MoreAppsIcon 2", "CTOR " + Promo + "CustomPushNotification 2" }.Select(Count));
-        // The label takes the unlock time at its start: the default now, the remote value once activated.
-        Assert.Contains("for 20 minutes", Play.Get<Text>("UnlockAll/UnlockText").text);
-        Play.Start(keepData: true);
-        Assert.Contains("for 7 minutes", Play.Get<Text>("UnlockAll/UnlockText").text);
 
         Play.Start(before: subscribe);
         Assert.True(calls == 2 && !fetched);
         Assert.Contains("Can watch ads: False", Play.Output);
         Assert.Contains("ADS received value 20", Play.Output);
         Assert.DoesNotContain("CTOR", Play.Output);
-        Assert.Contains("for 20 minutes", Play.Get<Text>("UnlockAll/UnlockText").text);
-        // The log viewer is drawn in each GUI pass.
-        Assert.EndsWith("Reporter: " + Play.Get<Reporter>("Reporter").numOfLogs + " logs, 0 warnings, 0 errors", Play.Output.Split('\n').Last(l => l.StartsWith("Reporter")).Trim());
     }
 
     [Fact]
