@@ -15,16 +15,16 @@ public class MoreAppsIOS : MoreApps
     public GameObject m_BannerTemplate;
     public MoreAppsComponents m_Components = new MoreAppsComponents();
 
-    private MoreAppsInfo m_Shown;
+    private bool m_Filled;
 
     public void OpenStore(MoreAppsInfo info)
     {
         gameObject.SetActive(true);
 
         // Filled once, from the first info it is given; before the icon's download it opens empty.
-        if (info != null && m_Shown == null)
+        if (info != null && !m_Filled)
         {
-            m_Shown = info;
+            m_Filled = true;
             StartCoroutine(Fill(info));
         }
     }
