@@ -515,7 +515,7 @@ public class Dragable : MonoBehaviour
                 {
                     if (activeZone != null)
                     {
-                        overlaps = Physics2D.OverlapCircleAll(new Vector2(activeZone.transform.position.x - activeZone.offset.x, activeZone.transform.position.y - activeZone.offset.y), activeZone.radius);
+                        overlaps = Physics2D.OverlapCircleAll(new Vector2(activeZone.transform.position.x + activeZone.offset.x, activeZone.transform.position.y + activeZone.offset.y), activeZone.radius);
                     }
                     else
                     {
@@ -730,6 +730,8 @@ public class Dragable : MonoBehaviour
                     iTween.ScaleTo(image, startScale, 0.2f);
                 }
                 moving = false;
+                // A release before OnTouchBegin's delay makes it a click, so the item doesn't start moving.
+                clicked = true;
                 // Releasing only drops the item if dropping is still armed. If DropIt already
                 // dropped it, release does nothing.
                 if (enabledrop)
@@ -767,15 +769,15 @@ public class Dragable : MonoBehaviour
 
         if (enabledrop)
         {
+            // Clearing enabledrop first stops the later touch release from dropping or
+            // decrementing dragCount a second time.
+            enabledrop = false;
             if (portal != null)
             {
                 portal.GetComponent<PortalManager>().sendObject(gameObject);
             }
             else
             {
-                // Clearing enabledrop first stops the later touch release from dropping or
-                // decrementing dragCount a second time.
-                enabledrop = false;
                 print("Drop" + name);
                 Drop(0f);
             }

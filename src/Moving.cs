@@ -100,9 +100,9 @@ public class Moving : MonoBehaviour
         }
         else if (instance != this)
         {
-            // A duplicate destroys itself, but DontDestroyOnLoad still runs below for that object
-            // in this frame.
+            // A duplicate destroys itself and stops here, keeping the first one's audio source.
             Destroy(gameObject);
+            return;
         }
         DontDestroyOnLoad(gameObject);
 
@@ -596,15 +596,15 @@ public class Moving : MonoBehaviour
                     dp = startHousePos * cameraScale + touchInfo.touchPosition - startPos;
                     dp.y = currentFloorY * cameraScale;
 
-                    // In horizontal-only mode X is clamped to MinXHouse..MaxXHouse, converted to
-                    // pixels.
-                    if (dp.x < MinXHouse * cameraScale)
+                    // In horizontal-only mode the camera X is clamped to MinXHouse..MaxXHouse,
+                    // converted to pixels; dp.x holds it negated.
+                    if (-dp.x < MinXHouse * cameraScale)
                     {
-                        dp.x = MinXHouse * cameraScale;
+                        dp.x = -MinXHouse * cameraScale;
                     }
-                    if (dp.x > MaxXHouse * cameraScale)
+                    if (-dp.x > MaxXHouse * cameraScale)
                     {
-                        dp.x = MaxXHouse * cameraScale;
+                        dp.x = -MaxXHouse * cameraScale;
                     }
                     destPos = dp;
                 }
@@ -831,8 +831,9 @@ public class Moving : MonoBehaviour
     public void GoToFloorTween(int gotToFloorId)
     {
         // Moves the camera toward the current destPos; the floor index and Y are only stored here
-        // and do not change where the tween goes.
-        ChangingFloor = 1;
+        // and do not change where the tween goes. ChangingFloor 2 lets LateUpdate accept touches
+        // again once the camera is there.
+        ChangingFloor = 2;
         currentFloor = gotToFloorId;
         currentFloorY = (3 - gotToFloorId) * step;
 

@@ -345,5 +345,20 @@ public class DragDropTests
         Host.Run(0.5f);
         Assert.InRange(glass.amount - inGlass, 24, 27);
         Assert.Equal(60 - (glass.amount - inGlass), bottle.amount, 3);
+        Play.Touch(TouchPhase.Ended, At(mouth.x, mouth.y - 0.3f));
+        Host.Run(1);
+
+        // A glass with an active zone fills where the zone's offset puts it.
+        var zone = new GameObject("Zone").AddComponent<CircleCollider2D>();
+        zone.transform.parent = glass.transform;
+        zone.transform.position = glass.transform.position;
+        zone.offset = new Vector2(0, 1);
+        zone.radius = 0.1f;
+        Play.Get<Dragable>("Floor2/Glass").activeZone = zone;
+        inGlass = glass.amount;
+        Play.Touch(TouchPhase.Began, Play.ScreenOf("Floor2/Glass"));
+        Play.Touch(TouchPhase.Moved, At(tap.position.x, tap.position.y - 1.3f));
+        Host.Run(0.5f);
+        Assert.InRange(glass.amount - inGlass, 24, 27);
     }
 }

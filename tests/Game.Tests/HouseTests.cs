@@ -22,6 +22,16 @@ public class HouseTests
         Assert.True(Cam.position.x < -1);
         Host.Run(1);
         Assert.Equal(0, Cam.position.x, 2);
+
+        // Without vertical movement, the pan stops at the house's right border.
+        House.VerticalMovement = false;
+        Play.Drag(new Vector2(1900, 540), new Vector2(100, 540));
+        Assert.Equal(House.MaxXHouse, Cam.position.x, 2);
+
+        // A second house, as another scene would bring, leaves the first one's sound in place.
+        AudioSource sound = Moving.globalAudio;
+        new GameObject("House2").AddComponent<Moving>();
+        Assert.Same(sound, Moving.globalAudio);
     }
 
     [Fact]
