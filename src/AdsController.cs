@@ -161,7 +161,7 @@ public class AdsController : MonoBehaviour
             System.TimeSpan totalDifference = System.DateTime.Now - m_TimeWatched;
             // Example: 20-minute unlock with 5:30 elapsed shows 14:30.
             totalDifference = new System.TimeSpan(0, m_UnlockedWithAdsTime, 0) - totalDifference;
-            m_Timer.text = totalDifference.Minutes.ToString("00") + ":" + totalDifference.Seconds.ToString("00");
+            m_Timer.text = ((int)totalDifference.TotalMinutes).ToString("00") + ":" + totalDifference.Seconds.ToString("00");
         }
     }
 

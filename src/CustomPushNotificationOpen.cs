@@ -53,6 +53,13 @@ public class CustomPushNotificationOpen : UniversalServerAdverts<PushNotificatio
         Firebase.Messaging.FirebaseMessaging.MessageReceived += new System.EventHandler<Firebase.Messaging.MessageReceivedEventArgs>(OnMessageReceived);
     }
 
+    void OnDestroy(){
+        // The events are static, so a destroyed banner leaves them.
+        InitRemoteConfig.m_OnDataFetched -= Init;
+        Firebase.Messaging.FirebaseMessaging.TokenReceived -= new System.EventHandler<Firebase.Messaging.TokenReceivedEventArgs>(OnTokenReceived);
+        Firebase.Messaging.FirebaseMessaging.MessageReceived -= new System.EventHandler<Firebase.Messaging.MessageReceivedEventArgs>(OnMessageReceived);
+    }
+
     
     public void OnTokenReceived(object sender, TokenReceivedEventArgs token) {
         UnityEngine.Debug.Log("Received Registration Token: " + token.Token);
@@ -149,7 +156,8 @@ public class CustomPushNotificationOpen : UniversalServerAdverts<PushNotificatio
                 string json = PlayerPrefs.GetString(m_PrefsKey);
                 m_PushNotificationInfo = JsonUtility.FromJson<PushNotificationInfo>(json);
             
-                string path = GetPersistentPath();
+                // The cache is that of the cached version, also while the remote one is "0".
+                string path = Application.persistentDataPath + "/PushNotification/" + GetCachedVersion() + "/";
             
 
                 m_BannerImage = LoadPersistentImage(path + "PushBanner.png");
@@ -205,8 +213,8 @@ public class CustomPushNotificationOpen : UniversalServerAdverts<PushNotificatio
     }
 
     /// <summary>
-    /// The folder is keyed by the current remote version, so images from another version are never
-    /// read; with version "0" this is the ".../PushNotification/0/" folder.
+    /// Downloads are saved in a folder keyed by the current remote version; with version "0" this is
+    /// the ".../PushNotification/0/" folder.
     /// </summary>
     protected override string GetPersistentPath() {return Application.persistentDataPath + "/PushNotification/" + Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue(InitRemoteConfig.PUSH_NOTIFICATION_VERSION).StringValue + "/";}
     

@@ -108,8 +108,9 @@ public class GrownUps : MonoBehaviour
     {
         if (m_Button == null) return;
 
-        // Each call adds another listener; CloseDialog re-adds it when the slide-out finishes, so
-        // repeated open/close cycles stack listeners on the same button.
+        // CloseDialog calls this again when the slide-out finishes, so the listener added before is
+        // removed first and one tap runs the lock once.
+        m_Button.GetComponent<UnityEngine.UI.Button>().onClick.RemoveAllListeners();
         m_Button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => 
             {
                 // The dialog opens only after the child lock reports access granted, not on the

@@ -42,8 +42,8 @@ public class InitRemoteConfig : MonoBehaviour
       if(m_DataFetched)
       {
          var info = Firebase.RemoteConfig.FirebaseRemoteConfig.ActivateFetched();
-         // Throws if nobody has subscribed by the time the fetch completes.
-         m_OnDataFetched(info);
+         // No script may have subscribed by the time the fetch completes.
+         m_OnDataFetched?.Invoke(info);
          m_OnDataFetched = null;
          enabled = false;
          

@@ -150,7 +150,8 @@ public class LoadFromInternet : MonoBehaviour
 			}
 			int k = moreAppsButtonLink.LastIndexOf ('/');
 			string fileName = moreAppsButtonLink.Substring (k + 1);
-			if (!string.IsNullOrEmpty (tmpWWW1.error)) {
+			// A timed-out download is unfinished: nothing of it is saved or shown.
+			if (error || !string.IsNullOrEmpty (tmpWWW1.error)) {
 				error = true;
 				print ("ERROR DOWNLOADING MORE APPS LINK");
 				print (">>>" + tmpWWW1.error);
@@ -159,7 +160,8 @@ public class LoadFromInternet : MonoBehaviour
 			} else {
 				SaveFile (Application.persistentDataPath + "/new/" + fileName, tmpWWW1.bytes);
 				if (moreAppsImage) {
-					moreAppsImage.sprite = Sprite.Create (tmpWWW1.texture, new Rect (0, 0, tmpWWW1.texture.width, tmpWWW1.texture.height), new Vector2 (0.5f, 0.5f));
+					Texture2D buttonTexture = tmpWWW1.texture;
+					moreAppsImage.sprite = Sprite.Create (buttonTexture, new Rect (0, 0, buttonTexture.width, buttonTexture.height), new Vector2 (0.5f, 0.5f));
 				}
 				MoreAppsButtonIntro.needMoreAppsButton = true;
 			}

@@ -31,14 +31,15 @@ public class LoadLocaly : MonoBehaviour
 			List<string> imageLinks = xmlParser.imageLinks;
 			howManyFunForAllApps = xmlParser.howManyFunForAllApps;
 			string moreAppsLink = xmlParser.moreAppsLink;
-			// Stored files are named after the last URL segment. Unlike the download path,
-			// "?name=" URLs are not mapped to ".png" names here.
+			// Stored files are named after the last URL segment, and "?name=" URLs after the
+			// name with ".png", as the download path saves them.
 			k = moreAppsLink.LastIndexOf ('/');
 			moreAppsLink = moreAppsLink.Substring (k + 1);
 			for (int i = 0; i < images.Count; i++) 
 			{
 				k = images [i].LastIndexOf ('/');
-				images [i] = images [i].Substring (k + 1);
+				int k2 = images [i].LastIndexOf ("?name=");
+				images [i] = k2 > -1 ? images [i].Substring (k2 + 6) + ".png" : images [i].Substring (k + 1);
 			}
 
 			// links stays index-aligned with images, and DownloadItems relies on that pairing.
@@ -95,7 +96,8 @@ public class LoadLocaly : MonoBehaviour
 			else
 			{
 				if (moreAppsImage) {
-					moreAppsImage.sprite = Sprite.Create (tmpWWW0.texture, new Rect (0, 0, tmpWWW0.texture.width, tmpWWW0.texture.height), new Vector2 (0.5f, 0.5f));
+					Texture2D buttonTexture = tmpWWW0.texture;
+					moreAppsImage.sprite = Sprite.Create (buttonTexture, new Rect (0, 0, buttonTexture.width, buttonTexture.height), new Vector2 (0.5f, 0.5f));
 				}
 				MoreAppsButtonIntro.needMoreAppsButton = true;
 			}

@@ -38,6 +38,12 @@ public class MoreAppsIcon : UniversalServerAdverts<MoreAppsInfo>
         }
     }
 
+    void OnDestroy()
+    {
+        // The fetch event is static, so a destroyed icon leaves it.
+        InitRemoteConfig.m_OnDataFetched -= Init;
+    }
+
     protected string GetCachedVersion()
     {
         return PlayerPrefs.GetString("MoreAppsIconInfoVersion", "0");
@@ -110,7 +116,8 @@ public class MoreAppsIcon : UniversalServerAdverts<MoreAppsInfo>
 
                 m_MoreAppsInfo = JsonUtility.FromJson<MoreAppsInfo>(urlInfo);
                 
-                string path = GetPersistentPath();
+                // The cache is that of the cached version, also while the remote one is "0".
+                string path = Application.persistentDataPath + "/MoreAppsIconInfo/" + GetCachedVersion() + "/";
                 Texture2D texIcon = LoadPersistentImage(path + "Icon.png");
 
                 // A missing icon file leaves the sprite as it was.

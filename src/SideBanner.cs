@@ -117,6 +117,12 @@ public class SideBanner : MonoBehaviour
 
     }
 
+    void OnDestroy()
+    {
+        // The fetch callback is static, so a destroyed banner leaves it.
+        InitRemoteConfig.m_OnDataFetched = (UnityAction<bool>)Delegate.Remove(InitRemoteConfig.m_OnDataFetched, new UnityAction<bool>(Init));
+    }
+
     private void Init(bool newRemoteConfigValues)
     {
         string bannerVersion = Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue("SideBanerVersion").StringValue; ;
@@ -209,8 +215,15 @@ public class SideBanner : MonoBehaviour
 
     private void CreateBanner(BannerComponents bc)
     {
-        // Every screenshot is cut to the size of the first; the first screenshot must exist or
-        // this throws.
+        // An app without its icon or without any screenshot (a request failed or a file is gone)
+        // gets no banner and leaves the list.
+        if (bc.m_Icon == null || bc.m_ScreenShots.Count == 0)
+        {
+            m_Components.Remove(bc);
+            return;
+        }
+
+        // Every screenshot is cut to the size of the first.
         Vector2 screenShotSize = new Vector2(bc.m_ScreenShots[0].width, bc.m_ScreenShots[0].height);
 
         bc.m_Object = Instantiate(m_BannerReference, m_Layout);
@@ -241,7 +254,6 @@ public class SideBanner : MonoBehaviour
 
 
         Image icon = bc.m_Object.transform.Find("Outline/Icon").GetComponent<Image>();
-        // Throws if the icon failed to download, because m_Icon stays null.
         icon.sprite = Sprite.Create(bc.m_Icon, new Rect(0, 0, bc.m_Icon.width, bc.m_Icon.height), new Vector2(0.5f, 0.5f));
         icon.SetNativeSize();
 
@@ -332,6 +344,7 @@ public class SideBanner : MonoBehaviour
             m_JSONData = www.text;
             m_BannerInfo = JsonHelper.getJsonArray<BannerInfo>(www.text);
         }
+        www.Dispose();
     }
 
     IEnumerator DownloadAndSaveImage(string url, BannerComponents bc, bool icon)
@@ -348,8 +361,11 @@ public class SideBanner : MonoBehaviour
             // Images are stored under a folder named after the remote version, which
             // LoadLocalImage later reads through the cached version string.
             SaveFile(Application.persistentDataPath + "/SideBanner/" + Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue("SideBanerVersion").StringValue + "/", www.bytes, name + ".png");
-            var texture = new Texture2D(www.texture.width, www.texture.height, www.texture.format, false);
+            // Each access of www.texture makes a new texture, so it is taken once and destroyed.
+            Texture2D downloaded = www.texture;
+            var texture = new Texture2D(downloaded.width, downloaded.height, downloaded.format, false);
             www.LoadImageIntoTexture(texture);
+            Destroy(downloaded);
             texture.EncodeToPNG();
 
             texture.filterMode = FilterMode.Bilinear;
@@ -366,6 +382,7 @@ public class SideBanner : MonoBehaviour
                 bc.m_ScreenShots.Add(texture);
             }
         }
+        www.Dispose();
     }
 
     private void LoadLocalImage(BannerComponents bc, bool icon)

@@ -42,12 +42,12 @@ public class SideBannerButton : MonoBehaviour, IClickable
             //set icon and text
             Texture2D icon = m_Banner.m_Components[i].m_Icon;
 
-            // Stops at the first app without an icon, skipping the rest and also the collider and
-            // background setup below.
+            // An app without an icon gets no sign; the others and the setup below go on.
             if (icon == null)
             {
                 Debug.Log("Icon null");
-                return;
+                Destroy(sign);
+                continue;
             }
 
             sign.transform.Find("Icon").GetComponent<SpriteRenderer>().sprite = Sprite.Create(icon, new Rect(0f, 0f, icon.width, icon.height), new Vector2(0.5f, 0.5f));

@@ -133,8 +133,8 @@ public class UniversalServerAdverts<T> : UniversalServerNegotiator
                                 allSaved = false;
                             }
 
-                            // If any save fails, the requests are kept and the save is tried again
-                            // on the next step.
+                            // If any save fails, the run stops as on a download error; the next
+                            // start tries again.
                             if (allSaved)
                             {
                                 string jsonData = m_JsonRequest.GetJson();
@@ -145,6 +145,10 @@ public class UniversalServerAdverts<T> : UniversalServerNegotiator
                                 Debug.Log("FINISHED " + this + " " + m_PrefsKey);
 
                                 DownloadedSuccessfull();
+                                Stop();
+                            }
+                            else
+                            {
                                 Stop();
                             }
                         }

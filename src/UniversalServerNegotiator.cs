@@ -114,8 +114,8 @@ public class JsonRequest<T> : ServerRequest
         {
             Debug.Log("USE CACHE " + cached);
 
-            // The JSON is handled as ASCII both ways, so non-ASCII characters are not preserved.
-            Data = System.Text.Encoding.ASCII.GetBytes(cached);
+            // The JSON is handled as UTF-8 both ways.
+            Data = System.Text.Encoding.UTF8.GetBytes(cached);
             State = ServerRequestState.Completed;
             Completed();
             return false;
@@ -130,7 +130,7 @@ public class JsonRequest<T> : ServerRequest
 
     public override void Completed()
     {
-        string s = System.Text.Encoding.ASCII.GetString(Data);
+        string s = System.Text.Encoding.UTF8.GetString(Data);
 
         m_T = JsonUtility.FromJson<T>(s);
         m_Json = s;
@@ -217,11 +217,15 @@ public class UniversalServerNegotiator : MonoBehaviour
     public void Request(ServerRequest request)
     {
         request.Reset();
-        // Run returns false when the request already completed without a network call.
+        // Run returns false when the request already completed without a network call, a success.
         if (request.Run())
         {
             Debug.Log("REQUEST " + request);
             StartCoroutine(RequestCoroutineMethod(request));
+        }
+        else
+        {
+            CompletionSuccessfull(request);
         }
     }
 
@@ -256,6 +260,8 @@ public class UniversalServerNegotiator : MonoBehaviour
             Debug.Log("          Error : " + request.ToString() + " " + ex.Message);
             request.State = ServerRequestState.Error;
         }
+        // The response has been read, so the request is released before any retry replaces it.
+        request.Www.Dispose();
 
         if (request.State == ServerRequestState.Error)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -69,6 +70,30 @@ public class CatalogTests
         Assert.True(Drawn("farm.png", "town.png"));
         Assert.Contains("town.png", Files("old"));
         Assert.Empty(Files("new"));
+
+        // A named image ("?name=zoo") is found as the download saved it, "zoo.png".
+        File.WriteAllText(Path.Combine(old, Path.GetFileName(List)), Xml("b.png", "farm.png", "img?name=zoo"));
+        File.WriteAllBytes(Path.Combine(old, "zoo.png"), Play.Png(50, 50));
+        Play.Start(keepData: true);
+        Assert.True(Host.RunUntil(() => Place.childCount > 0, 5));
+    }
+
+    [Fact]
+    public void AButtonImageOutlastingItsTimeoutIsNotShown()
+    {
+        string slow = null;
+        Play.Start(before: () =>
+        {
+            Play.Serve();
+            Play.Put(List, Xml("slow.png", "farm.png"));
+            Images("farm.png");
+            // The server's read of this file waits for a writer: its answer takes as long.
+            slow = Path.Combine(Play.Content, "www.apps-catalog.example/moreapps/slow.png");
+            Process.Start("mkfifo", slow).WaitForExit();
+        });
+        Host.Run(11);
+        Assert.False(ButtonShown);
+        File.WriteAllBytes(slow, Play.Png(50, 50)); // the server's read ends
     }
 
     [Fact]

@@ -34,6 +34,14 @@ public class RemoteContentTests
         Assert.Contains("Can watch ads: False", Play.Output);
         Assert.Contains("ADS received value 20", Play.Output);
         Assert.DoesNotContain("CTOR", Play.Output);
+
+        // A fetch that no script waits for is taken all the same.
+        Host.Clear(Play.DataPath);
+        InitRemoteConfig.m_DataFetched = false;
+        InitRemoteConfig.m_OnDataFetched = null;
+        InitRemoteConfig config = new GameObject("RemoteConfig").AddComponent<InitRemoteConfig>();
+        Host.Run(0.5f);
+        Assert.False(config.enabled);
     }
 
     [Fact]
@@ -49,11 +57,13 @@ public class RemoteContentTests
         {
             serve();
             Play.Put("https://cloud-functions.example/SideAdds", "[{\"AppName\":\"Farm\",\"IconURL\":\"" + Promo + "f.png\",\"ImageURL\":[\"" + Promo + "f0.png\",\"" + Promo + "f1.png\"],\"Link\":\"https://store.example/farm\"}," +
-                "{\"AppName\":\"Town\",\"IconURL\":\"" + Promo + "t.png\",\"ImageURL\":[\"" + Promo + "t0.png\"],\"Link\":\"https://store.example/town\"}]");
+                "{\"AppName\":\"Town\",\"IconURL\":\"" + Promo + "t.png\",\"ImageURL\":[\"" + Promo + "t0.png\"],\"Link\":\"https://store.example/town\"}," +
+                "{\"AppName\":\"Zoo\",\"IconURL\":\"" + Promo + "z.png\",\"ImageURL\":[\"" + Promo + "f0.png\"],\"Link\":\"https://store.example/zoo\"}]"); // no icon: no banner
             foreach (string name in new[] { "f", "t" }) Play.Put(Promo + name + ".png", Play.Png(8, 6));
             foreach (string name in new[] { "f0", "f1", "t0" }) Play.Put(Promo + name + ".png", Play.Png(60, 40));
         });
         Assert.True(Host.RunUntil(() => Play.Get<BoxCollider2D>("SideBannerButton").enabled, 10));
+        Assert.Equal(2, Play.Find("SideBanner/Layout").transform.childCount);
         Assert.All(new[] { "Farm", "Farm0", "Farm1", "Town", "Town0" }, n => Assert.True(Saved("SideBanner/3/" + n + ".png")));
 
         Transform signs = Play.Find("SideBannerButton").transform;
