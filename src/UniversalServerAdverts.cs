@@ -145,12 +145,8 @@ public class UniversalServerAdverts<T> : UniversalServerNegotiator
                                 Debug.Log("FINISHED " + this + " " + m_PrefsKey);
 
                                 DownloadedSuccessfull();
-                                Stop();
                             }
-                            else
-                            {
-                                Stop();
-                            }
+                            Stop();
                         }
                     }
                 }
