@@ -243,8 +243,8 @@ public class Dragable : MonoBehaviour
             {
                 // Each frame covers 40% of the remaining gap to newPos. A gap of 1 shrinks to 0.6,
                 // then 0.36, and so on. Easing stops once the gap is under 0.01.
-                Vector3 revers = (newPos - transform.position);
-                transform.position = transform.position + (revers) * (0.4f);
+                Vector3 gap = newPos - transform.position;
+                transform.position = transform.position + gap * 0.4f;
                 if (imoveable != null)
                 {
                     imoveable.Move();
@@ -254,7 +254,7 @@ public class Dragable : MonoBehaviour
                     imoveableChild.Move();
                 }
 
-                if (revers.magnitude < 0.01f)
+                if (gap.magnitude < 0.01f)
                 {
                     moveItself = false;
                 }
@@ -493,10 +493,10 @@ public class Dragable : MonoBehaviour
                 // The initial distance equals the ray length of 5, so any accepted hit must be
                 // closer than the ray's full reach.
                 float distance = 5;
-                Vector3 mmoving = raystart;
+                Vector3 rayOrigin = raystart;
                 if (moving)
                 {
-                    mmoving.y -= 0.05f;
+                    rayOrigin.y -= 0.05f;
                 }
 
                 destinationObject = null;
@@ -504,7 +504,7 @@ public class Dragable : MonoBehaviour
                 Collider2D colliderD = null;
 
                 destinationHolder = null;
-                RaycastHit2D[] hits = Physics2D.RaycastAll(mmoving, -Vector2.up, 5);
+                RaycastHit2D[] hits = Physics2D.RaycastAll(rayOrigin, -Vector2.up, 5);
 
                 Collider2D[] overlaps;
                 if (useActivePoint)
@@ -545,21 +545,20 @@ public class Dragable : MonoBehaviour
                             else
                             {
                                 ObjectType type = hit.collider.gameObject.GetComponent<ObjectType>();
-                                ColliderType miniType = ColliderType.Undefined;
+                                ColliderType colliderType = ColliderType.Undefined;
                                 if (type != null)
                                 {
-                                    miniType = type.type;
+                                    colliderType = type.type;
                                 }
                                 
-                                switch (miniType)
+                                switch (colliderType)
                                 {
                                     case ColliderType.Holder:
                                         {
                                             float currentDistance = Mathf.Abs(hit.point.y - transform.position.y - bottom);
                                             if (currentDistance < distance)
                                             {
-                                                IHolder futurePlace;
-                                                futurePlace = hit.collider.gameObject.GetComponentInParent<IHolder>();
+                                                IHolder futurePlace = hit.collider.gameObject.GetComponentInParent<IHolder>();
                                                 bool stillNeedToCheck = futurePlace.CompareTag(tags,
                                                     id, hit.collider);
                                                 // Holders that need an overlap are skipped on the
@@ -626,12 +625,12 @@ public class Dragable : MonoBehaviour
                         if (overlap.gameObject != gameObject)
                         {
                             ObjectType type = overlap.gameObject.GetComponent<ObjectType>();
-                            ColliderType miniType = ColliderType.Undefined;
+                            ColliderType colliderType = ColliderType.Undefined;
                             if (type != null)
                             {
-                                miniType = type.type;
+                                colliderType = type.type;
                             }
-                            switch (miniType)
+                            switch (colliderType)
                             {
                                 case ColliderType.Car:
                                     if (id == "colorspray")
@@ -679,8 +678,7 @@ public class Dragable : MonoBehaviour
                                     break;
                                 case ColliderType.Holder:
                                     {
-                                        IHolder futurePlace;
-                                        futurePlace = overlap.gameObject.GetComponentInParent<IHolder>();
+                                        IHolder futurePlace = overlap.gameObject.GetComponentInParent<IHolder>();
                                         bool stillNeedToCheck = futurePlace.CompareTag(tags, id, overlap);
                                         
                                         if (stillNeedToCheck)
@@ -814,7 +812,7 @@ public class Dragable : MonoBehaviour
 
     public void Drop(float delay)
     {
-        bool reversklount = false;
+        bool added = false;
         // destinationPoint is a bottom-line point. Subtracting bottom turns it into a pivot
         // position.
         destinationPoint.y -= bottom;
@@ -840,18 +838,18 @@ public class Dragable : MonoBehaviour
         {
             // Add reports whether the holder accepted the item. Only then does the item take that
             // holder as its own. Otherwise it falls freely to destinationPoint below.
-            reversklount = destinationHolder.Add(this, destinationPoint);
+            added = destinationHolder.Add(this, destinationPoint);
             if (imoveable != null)
             {
                 imoveable.Move();
             }
-            if (reversklount)
+            if (added)
             {
                 holder = destinationHolder;
             }
         }
 
-        if (!reversklount)
+        if (!added)
         {
             // Free-standing items are registered with sortUtil again. They were removed from it on
             // pickup.

@@ -44,14 +44,12 @@ public class Easel : MonoBehaviour, IClickable {
             TouchInfo ti = movingManager.GetTouchInfoById(currentTouch.fingerId);
             if (ti != null) {
                 var pos = ti.position;
-                // True when the point lies on the easel's collider, even though it is called
-                // outside.
-                bool outside = GetComponent<Collider2D>().OverlapPoint(new Vector2(pos.x, pos.y));
+                bool onEasel = GetComponent<Collider2D>().OverlapPoint(new Vector2(pos.x, pos.y));
                 particle.transform.position = new Vector3(pos.x,pos.y, -0.5f);
-             if (outside) {
+             if (onEasel) {
                  if (isLastPoint) {
                     Vector3 dif = pos - lastPoint;
-                    var speed = (pos - (Vector3)lastPosition)/Time.deltaTime;
+                    var speed = (pos - lastPosition)/Time.deltaTime;
                     // Eases halfway toward the speed over 10 each step, capped at 1, then scaled
                     // by SoundVolume; at speed 4 from 0 it gives 0.2.
                     _soundVolume = (_soundVolume + (Mathf.Min(speed.magnitude /10f, 1) - _soundVolume) * 0.5f) * SoundVolume;
@@ -66,7 +64,7 @@ public class Easel : MonoBehaviour, IClickable {
                       // The sprite is taken as 0.2 long, so a 0.3 gap gives an x scale of 1.5.
                       newLine.localScale = new Vector3(dif.magnitude / 0.2f, 1, 1);
                       // Radians to degrees using 3.14 as pi.
-                      newLine.rotation = Quaternion.Euler(0, 0, ((float)Math.Atan2(dif.y,dif.x) / (float)3.14) *180);
+                      newLine.rotation = Quaternion.Euler(0, 0, ((float)Math.Atan2(dif.y,dif.x) / 3.14f) *180);
                       // Flattens depth onto the paper.
                       newLine.localPosition = new Vector3(newLine.localPosition.x, newLine.localPosition.y, 0);
                       allLines.Add(newLine);
@@ -111,8 +109,8 @@ public class Easel : MonoBehaviour, IClickable {
     public void StartDraw(TouchInfo ti)
     {
         var pos = ti.position;
-        bool outside = GetComponent<Collider2D>().OverlapPoint(new Vector2(pos.x, pos.y));
-        if (outside) {
+        bool onEasel = GetComponent<Collider2D>().OverlapPoint(new Vector2(pos.x, pos.y));
+        if (onEasel) {
             isLastPoint = true;
             lastPoint = ti.position;
         }

@@ -166,8 +166,7 @@ public class Moving : MonoBehaviour
         destPos.x = -(ApplicationModel.floorX + 2.4f) / 4.8f * 17f * cameraScale;
 
 
-        Vector3 fp = new Vector3();
-        fp = -destPos / cameraScale;
+        Vector3 fp = -destPos / cameraScale;
 
         fp.z = -10;
 
@@ -224,8 +223,7 @@ public class Moving : MonoBehaviour
 
     public TouchInfo GetTouchInfoById(int touchFingerId)
     {
-        TouchInfo ti = touchesList.Find(x => x.fingerId == touchFingerId);
-        return ti;
+        return touchesList.Find(x => x.fingerId == touchFingerId);
     }
 
     public void Zoom()
@@ -801,8 +799,7 @@ public class Moving : MonoBehaviour
     {
         // Floor number from a world Y, offset by 3; the half step added first makes it round to
         // the nearest floor.
-        int nextFloor = 3 + (int)Mathf.Floor((pos.y + step / 2.0f) / step);
-        return nextFloor;        
+        return 3 + (int)Mathf.Floor((pos.y + step / 2.0f) / step);
     }
 
     internal float getFloorUnderView()
@@ -811,9 +808,8 @@ public class Moving : MonoBehaviour
         // the opposite sign.
         int nextFloor = (int)Mathf.Floor((cameraInstance.transform.position.y + step / 2.0f) / step); //! 0 - upper to n-...
 
-        float val = nextFloor * step;
         currentFloorY = -nextFloor * step;
-        return val;
+        return nextFloor * step;
 
     }
 
@@ -915,12 +911,10 @@ public class Moving : MonoBehaviour
         // The destination Y is rounded to the nearest floor line and stored with a negated sign,
         // matching the destPos convention.
         int nextFloor = -(int)Mathf.Floor((destination.y + step / 2.0f) / step);
-        float desty = nextFloor * step;
-
         currentFloorY = nextFloor * step;
 
         destPos.x = -destination.x * cameraScale;
-        destPos.y = desty * cameraScale;
+        destPos.y = currentFloorY * cameraScale;
 
         // Clamps X to minimumH..maximumH, the same way as on touch release.
         if (-destPos.x > maximumH * cameraScale)
