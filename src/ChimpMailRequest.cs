@@ -14,7 +14,7 @@ public class ChimpMailResult
 	public string error;
 }
 
-public class ChimpMailRequest : global::ServerRequest
+public class ChimpMailRequest : ServerRequest
 {
 	public ChimpMailRequest(string url, byte[] data, string mail, Dictionary<string, string> headers)
 	{
@@ -22,8 +22,8 @@ public class ChimpMailRequest : global::ServerRequest
 		m_Data = data;
 		m_Email = mail;
 		// Up to 3 tries with a wait of 5 between them.
-		this.Tries = 3;
-		this.RetryWait = 5;
+		Tries = 3;
+		RetryWait = 5;
 
 		m_Headers = headers;
 	}
@@ -34,8 +34,7 @@ public class ChimpMailRequest : global::ServerRequest
 		// false.
 		try
 		{
-			string responseText = Encoding.UTF8.GetString(this.Www.bytes);
-			ChimpMailResult result = JsonUtility.FromJson<ChimpMailResult>(responseText);
+			JsonUtility.FromJson<ChimpMailResult>(Encoding.UTF8.GetString(Www.bytes));
 			return true;
 		}
 		catch (Exception)
@@ -46,7 +45,7 @@ public class ChimpMailRequest : global::ServerRequest
 
 	public override bool Run()
 	{
-		Www = new global::UnityEngine.WWW(m_Url, m_Data, m_Headers);
+		Www = new WWW(m_Url, m_Data, m_Headers);
 		return true;
 	}
 

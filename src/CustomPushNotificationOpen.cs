@@ -49,15 +49,15 @@ public class CustomPushNotificationOpen : UniversalServerAdverts<PushNotificatio
         // Subscribes before Remote Config finishes; the handler list is cleared after its first
         // call, so Init runs at most once per launch.
         InitRemoteConfig.m_OnDataFetched += Init;
-        Firebase.Messaging.FirebaseMessaging.TokenReceived += new System.EventHandler<Firebase.Messaging.TokenReceivedEventArgs>(OnTokenReceived);
-        Firebase.Messaging.FirebaseMessaging.MessageReceived += new System.EventHandler<Firebase.Messaging.MessageReceivedEventArgs>(OnMessageReceived);
+        FirebaseMessaging.TokenReceived += OnTokenReceived;
+        FirebaseMessaging.MessageReceived += OnMessageReceived;
     }
 
     void OnDestroy(){
         // The events are static, so a destroyed banner leaves them.
         InitRemoteConfig.m_OnDataFetched -= Init;
-        Firebase.Messaging.FirebaseMessaging.TokenReceived -= new System.EventHandler<Firebase.Messaging.TokenReceivedEventArgs>(OnTokenReceived);
-        Firebase.Messaging.FirebaseMessaging.MessageReceived -= new System.EventHandler<Firebase.Messaging.MessageReceivedEventArgs>(OnMessageReceived);
+        FirebaseMessaging.TokenReceived -= OnTokenReceived;
+        FirebaseMessaging.MessageReceived -= OnMessageReceived;
     }
 
     

@@ -87,8 +87,7 @@ public class MoreAppsIcon : UniversalServerAdverts<MoreAppsInfo>
         {
             m_PngRequests = new List<PngRequest>();
             // The icon arrives base64-encoded in the JSON instead of as a separate download.
-            byte[] photo1 = Convert.FromBase64String(objects.IconBinary);
-            SaveFile(GetPersistentPath(), photo1, "Icon.png");
+            SaveFile(GetPersistentPath(), Convert.FromBase64String(objects.IconBinary), "Icon.png");
         }
         else
         {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 
@@ -113,19 +112,19 @@ public class SideBanner : MonoBehaviour
         if (InitRemoteConfig.m_DataFetched)
             Init(false);
         else
-            InitRemoteConfig.m_OnDataFetched = (UnityAction<bool>)Delegate.Combine(InitRemoteConfig.m_OnDataFetched, new UnityAction<bool>(Init));
+            InitRemoteConfig.m_OnDataFetched += Init;
 
     }
 
     void OnDestroy()
     {
         // The fetch callback is static, so a destroyed banner leaves it.
-        InitRemoteConfig.m_OnDataFetched = (UnityAction<bool>)Delegate.Remove(InitRemoteConfig.m_OnDataFetched, new UnityAction<bool>(Init));
+        InitRemoteConfig.m_OnDataFetched -= Init;
     }
 
     private void Init(bool newRemoteConfigValues)
     {
-        string bannerVersion = Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue("SideBanerVersion").StringValue; ;
+        string bannerVersion = Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue("SideBanerVersion").StringValue;
         // Cached data is reused when the stored version matches the remote one, or when the remote
         // version is "0"; GetCachedVersion also returns "0" when nothing was ever stored.
         bool shouldLoadFromLocal = GetCachedVersion() == bannerVersion || bannerVersion == "0";
@@ -283,7 +282,7 @@ public class SideBanner : MonoBehaviour
         float sizeY = GetComponent<RectTransform>().sizeDelta.y;
         // Width follows the screen aspect ratio at the current height, capped at 1920; e.g. height
         // 800 on a 2:1 screen gives 1600.
-        GetComponent<RectTransform>().sizeDelta = new Vector2(Mathf.Clamp(sizeY * 1f * Screen.width / Screen.height, 0f, 1920f), sizeY);
+        GetComponent<RectTransform>().sizeDelta = new Vector2(Mathf.Clamp(sizeY * Screen.width / Screen.height, 0f, 1920f), sizeY);
 
         for (int i = 0; i < m_Components.Count; i++)
         {

@@ -43,7 +43,7 @@ public class ServerRequest
         {
             throw new Exception("Empty data received");
         }
-        this.Data = data;
+        Data = data;
     }
 
     public byte[] GetData()
@@ -100,9 +100,7 @@ public class JsonRequest<T> : ServerRequest
     protected string GetCached()
     {
         string key = "Json_" + typeof(T) + "_" + m_Version;
-        string cached = PlayerPrefs.GetString(key, string.Empty);
-
-        return cached;
+        return PlayerPrefs.GetString(key, string.Empty);
     }
 
     public override bool Run()
@@ -191,7 +189,7 @@ public class PngRequest : ServerRequest
 
         tex.Apply();
 
-        this.m_Texture = tex;
+        m_Texture = tex;
     }
 
     public Texture2D GetTexture()
