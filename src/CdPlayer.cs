@@ -55,7 +55,7 @@ public class CdPlayer : MonoBehaviour
         cd = item;
 
         iTween.ScaleTo(item.gameObject, new Vector3(1, 1, 1), 0.5f);
-        iTween.RotateTo(hand.gameObject, iTween.Hash("rotation", new Vector3(0, 0, -12), "tyme", 1, "delay",0.5f));
+        iTween.RotateTo(hand.gameObject, iTween.Hash("rotation", new Vector3(0, 0, -12), "time", 1, "delay",0.5f));
 
         audioS.clip = cd.GetComponent<Cd>().melody;
         // The tune starts one second after the drop, once the arm has begun swinging over.

@@ -12,7 +12,7 @@ public class Guitar : MonoBehaviour {
     // Use this for initialization
     void Start () {
         drg = GetComponent<Dragable>();
-        drg.OnThisDroped += Drg_OnThisStartDroping;
+        drg.OnThisDroped += Drg_OnThisDroped;
         drg.OnThisPickedUp += Drg_OnThisPickedUp;
         var part = particles.emission;
         part.enabled = false;
@@ -26,7 +26,7 @@ public class Guitar : MonoBehaviour {
         part.enabled = false;
     }
 
-    void Drg_OnThisStartDroping()
+    void Drg_OnThisDroped()
     {
         // A drop onto any other target leaves it silent.
         if (drg.destinationObject != null) {

@@ -16,11 +16,11 @@ public class Heli : MonoBehaviour {
     void Start () {
         drg = GetComponent<Dragable>();
         drg.OnThisPickedUp+= Drg_OnThisPickedUp;
-        drg.OnThisDroped += Drg_OnThisDroped1;
+        drg.OnThisDroped += Drg_OnThisDroped;
         white.SetActive(false);
     }
 
-    private void Drg_OnThisDroped1()
+    private void Drg_OnThisDroped()
     {
        droping = true;
        // Stops tweens on this object so they don't fight the drop.

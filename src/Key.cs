@@ -7,7 +7,7 @@ public class Key : MonoBehaviour {
 	void Start () {
         drg = GetComponent<Dragable>();
         drg.OnThisPickedUp += Drg_OnThisPickedUp;
-        drg.OnThisDroped += Drg_OnThisStartDroping;
+        drg.OnThisDroped += Drg_OnThisDroped;
         // The slot is found by object name, so a scene without "car_key_place" fails here.
         blink = GameObject.Find("car_key_place").GetComponent<Blink>();
 
@@ -16,7 +16,7 @@ public class Key : MonoBehaviour {
     /// <summary>
     /// The slot blinks only while the key is carried.
     /// </summary>
-    private void Drg_OnThisStartDroping()
+    private void Drg_OnThisDroped()
     {
         blink.StopBlinking();
     }

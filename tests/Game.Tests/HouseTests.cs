@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityHost;
 using Xunit;
 
-// Issue 4: the house's camera and touch dispatch (Moving, TouchManager, the HUD buttons).
+// The house's camera and touch dispatch (Moving, TouchManager, the HUD buttons).
 public class HouseTests
 {
     static readonly Vector2 Up = new Vector2(1770, 670), Down = new Vector2(1770, 410);

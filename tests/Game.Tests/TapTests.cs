@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityHost;
 using Xunit;
 
-// Issue 6: things in the house that react to taps, and the ones that move by themselves.
+// Things in the house that react to taps, and the ones that move by themselves.
 public class TapTests
 {
     [Fact]
