@@ -22,8 +22,8 @@ public class JuiceMachine : MonoBehaviour
         box.destinationScale = new Vector3(0.5f, 0.5f, 1);
         box.OnItemDroped += box_OnItemDroped;
         particle = GetComponentInChildren<ParticleSystem>();
-        var particles = particle.emission;
-        particles.enabled = false;
+        var emission = particle.emission;
+        emission.enabled = false;
         holder.OnItemDroped += holder_OnItemDroped;
         holder.OnItemRemoved += holder_OnItemRemoved;
         if (holder.list.Count > 0) {
@@ -63,8 +63,8 @@ public class JuiceMachine : MonoBehaviour
         color = item.color;
         particle.startColor = color;
         Destroy(item.gameObject);
-        var particles = particle.emission;
-        particles.enabled = true;
+        var emission = particle.emission;
+        emission.enabled = true;
         sourse.Play();
         // A fruit pours for three seconds.
         time = 3.0f;
@@ -84,8 +84,8 @@ public class JuiceMachine : MonoBehaviour
             if (time <= 0)
             {
                 sourse.Stop();
-                var particles = particle.emission;
-                particles.enabled = false;
+                var emission = particle.emission;
+                emission.enabled = false;
                 // Reset to 0 so a negative remainder never stays behind.
                 time = 0;
             }
